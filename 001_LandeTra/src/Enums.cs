@@ -1,0 +1,26 @@
+namespace LandeTra
+{
+    /// <summary>
+    /// sData[0] holds the timestamp or is empty, and sData[1] holds the line text.
+    /// </summary>
+    public delegate void DeviceDataReceived(CommunicationType eType, string[] sData);
+
+    public enum CommunicationStatus
+    {
+        Running,
+        Stopped
+    }
+
+
+    /// <summary>
+    /// The order sets the numeric values, and RS232 = 0 is the default routing.
+    /// </summary>
+    public enum CommunicationType
+    {
+        RS232,
+        USB,
+        Bluetooth
+    }
+
+
+}
