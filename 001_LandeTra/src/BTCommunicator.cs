@@ -104,11 +104,9 @@ namespace LandeTra
                 _btClient.GetStream().WriteTimeout = 500;
                 _btClient.GetStream().ReadTimeout = 200;
                  _ReceiverThread = new Thread(ReadData);
-                _ReceiverThread.Start(this);
-                // The status is set only after Start, and ReadData loops only while it is Running,
-                // so the reader can see Stopped and exit at once; it keeps waiting only if the
-                // field is still Running from an earlier link.
+                // ReadData loops only while the status is Running, so it is set before Start.
                 this.BTCommunicationStutus = CommunicationStatus.Running;
+                _ReceiverThread.Start(this);
             }
             catch (Exception)
             {
@@ -126,7 +124,9 @@ namespace LandeTra
                 _btClient.Close();
                 BTCommunicationStutus = CommunicationStatus.Stopped;
                 // The client is closed first so a blocked read fails, then the status change and
-                // Abort stop the reader loop.
+                // Abort stop the reader loop. The reader ends by itself once Stopped, and is waited
+                // for first, as Mono fails when it aborts a thread that is ending.
+                _ReceiverThread.Join(1000);
                 _ReceiverThread.Abort();
                 _ReceiverThread = null;
             }

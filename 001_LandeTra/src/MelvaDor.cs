@@ -366,7 +366,10 @@ namespace LandeTra
                     Close();
                 this.SPCommunicationStutus = CommunicationStatus.Stopped;
                 // Aborting before Connect dereferences a null thread; the catch then tries again
-                // and throws to the caller.
+                // and throws to the caller. The reader ends by itself once Stopped, and is waited
+                // for first, as Mono fails when it aborts a thread that is ending.
+                if (_thead.IsAlive)
+                    _thead.Join(1000);
                 _thead.Abort();
             }
             catch
