@@ -59,7 +59,9 @@ namespace Tests
         {
             using (new Gauge("serial", 42, "DFG-S", "1.25", "-3.50"))
             {
-                Assert.True(MelvaDor.Connect(CommunicationType.USB, "/dev/ttyUSB42"));
+                // DF2 Wedge parses its type box's "USBOrCom" and connects with that type.
+                var type = (CommunicationType)Enum.Parse(typeof(CommunicationType), "USBOrCom");
+                Assert.True(MelvaDor.Connect(type, "/dev/ttyUSB42"));
                 string name;
                 Assert.True(MelvaDor.IsJallatixDevice(out name));
                 Assert.Equal("DFG-S", name);

@@ -13,13 +13,15 @@ namespace LandeTra
 
 
     /// <summary>
-    /// The order sets the numeric values, and RS232 = 0 is the default routing.
+    /// The order sets the numeric values, and RS232 = 0 is the default routing. USBOrCom is the
+    /// serial routing under the name DF2 Wedge's type box offers.
     /// </summary>
     public enum CommunicationType
     {
         RS232,
         USB,
-        Bluetooth
+        Bluetooth,
+        USBOrCom = RS232
     }
 
 

@@ -210,9 +210,9 @@ namespace TCDWedge
                 //Connecting datareceive event from jallatix device
                 MelvaDor.JallatixDataReceived += new DeviceDataReceived(WedgeMainWindow.MelvaDor_JallatixDataReceived);
                 string dtype = "";
-                // The device type is filled in by reference. A blank result is shown as the
+                // The device type is filled in as an out argument. A blank result is shown as the
                 // localized "unknown" text.
-                MelvaDor.IsJallatixDevice(ref dtype);
+                MelvaDor.IsJallatixDevice(out dtype);
                 if (string.IsNullOrWhiteSpace(dtype))
                 {
                     dtype = Application.Current.FindResource("Msg_Unknown") as string;

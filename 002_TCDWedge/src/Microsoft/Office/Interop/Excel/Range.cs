@@ -40,7 +40,7 @@ namespace Microsoft.Office.Interop.Excel
         /// range, starting at 1.
         /// </summary>
         [IndexerName("_Default")]
-        object this[[Optional, In, MarshalAs(UnmanagedType.Struct)] object RowIndex, [Optional, In, MarshalAs(UnmanagedType.Struct)] object ColumnIndex] { 
+        dynamic this[[Optional, In, MarshalAs(UnmanagedType.Struct)] object RowIndex, [Optional, In, MarshalAs(UnmanagedType.Struct)] object ColumnIndex] { 
             [MethodImpl(MethodImplOptions.PreserveSig), DispId(0)]
             [return: MarshalAs(UnmanagedType.Struct)]
             get; 
