@@ -9,8 +9,7 @@ namespace InTheHand.Net.Bluetooth
 {
     public enum Manufacturer
     {
-        Microsoft,
-        Widcomm
+        Microsoft
     }
 
     public static class BluetoothService
