@@ -44,9 +44,15 @@ int ioctl(int fd, unsigned long request, ...)
     return real_ioctl(fd, request, arg);
 }
 
-static int open_line(const char *name, int flags, mode_t mode, const char *symbol)
+int open(const char *name, int flags, ...)
 {
-    int (*real_open)(const char *, int, ...) = (int (*)(const char *, int, ...))dlsym(RTLD_NEXT, symbol);
+    static int (*real_open)(const char *, int, ...);
+    va_list ap;
+    va_start(ap, flags);
+    mode_t mode = (flags & (O_CREAT | O_TMPFILE)) ? va_arg(ap, mode_t) : 0;
+    va_end(ap);
+    if (!real_open)
+        real_open = (int (*)(const char *, int, ...))dlsym(RTLD_NEXT, "open");
     int fd = real_open(name, flags, mode);
     if (fd >= 0 && fd < 1024 && is_pty(fd)) {
         lines[fd] = 0;
@@ -55,20 +61,5 @@ static int open_line(const char *name, int flags, mode_t mode, const char *symbo
     return fd;
 }
 
-int open(const char *name, int flags, ...)
-{
-    va_list ap;
-    va_start(ap, flags);
-    mode_t mode = (flags & (O_CREAT | O_TMPFILE)) ? va_arg(ap, mode_t) : 0;
-    va_end(ap);
-    return open_line(name, flags, mode, "open");
-}
-
-int open64(const char *name, int flags, ...)
-{
-    va_list ap;
-    va_start(ap, flags);
-    mode_t mode = (flags & (O_CREAT | O_TMPFILE)) ? va_arg(ap, mode_t) : 0;
-    va_end(ap);
-    return open_line(name, flags, mode, "open64");
-}
+/* On 64-bit systems open64 is open. */
+int open64(const char *name, int flags, ...) __attribute__((alias("open")));
