@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using LandeTra;
 using Xunit;
 
@@ -69,12 +74,28 @@ namespace Tests
                 var first = SendAndWait("D", 1);
                 MelvaDor.NeedTimeStamp = true;
                 var both = SendAndWait("D", 2);
+                // Connected again without a Disconnect: each reading still comes once.
+                Assert.True(MelvaDor.Connect(type, "/dev/ttyUSB42"));
+                MelvaDor.StartReceiving();
+                SendAndWait("D", 3);
+                var again = SendAndWait("D", 4);
                 MelvaDor.Disconnect();
 
                 Assert.Equal(CommunicationType.RS232, first[0].Key);
                 Assert.Equal(new[] { string.Empty, "1.25" }, first[0].Value.Select(s => s.Trim()));
                 Assert.Equal("-3.50", both[1].Value[1].Trim());
                 Assert.True(DateTime.Now - DateTime.ParseExact(both[1].Value[0], "dd-MM-yyyy HH:mm:ss.fff", null) < TimeSpan.FromMinutes(1));
+                Assert.Equal(new[] { "1.25", "-3.50" }, again.Skip(2).Select(r => r.Value[1].Trim()));
+
+                // A program that ends without a Disconnect is not kept alive by the reader.
+                string program = "LandeTra.MelvaDor.Connect(LandeTra.CommunicationType.RS232, \"/dev/ttyUSB42\"); LandeTra.MelvaDor.StartReceiving();";
+                using (Process shell = Process.Start(new ProcessStartInfo("csharp", "-r:" + typeof(MelvaDor).Assembly.Location + " -e '" + program + "'") { UseShellExecute = false }))
+                {
+                    bool ended = shell.WaitForExit(15000);
+                    if (!ended)
+                        shell.Kill();
+                    Assert.True(ended);
+                }
             }
         }
 
@@ -88,7 +109,7 @@ namespace Tests
         public void BluetoothGaugeConnectsOnlyWithItsPairingCode()
         {
             using (new Gauge("tcp", 47311, "DFG-A", "7.5"))
-            using (new Gauge("tcp", 47312, "DFG-B", "8.5"))
+            using (new Gauge("tcp", 47312, "DFG-B", "8.5", "9.5"))
             {
                 Assert.Equal(new[] { "DFG-A", "DFG-B" }, MelvaDor.GetBluetoothDigiatalForceDevices().Select(d => d.DeviceName));
                 Assert.False(MelvaDor.Connect(CommunicationType.Bluetooth, "DFG-B"));
@@ -104,6 +125,47 @@ namespace Tests
 
                 Assert.Equal(CommunicationType.Bluetooth, received[0].Key);
                 Assert.Equal(new[] { string.Empty, "7.5" }, received[0].Value.Select(s => s.Trim()));
+
+                // Connected twice in a row, the second time with the gauge's own code: each reading
+                // comes once, from the second link.
+                MelvaDor.BluetoothPairingCode = "2222";
+                Assert.True(MelvaDor.Connect(CommunicationType.Bluetooth, "DFG-B"));
+                Assert.True(MelvaDor.Connect(CommunicationType.Bluetooth, "DFG-B"));
+                SendAndWait("D", 2);
+                var again = SendAndWait("D", 3);
+                Assert.Equal(new[] { "8.5", "9.5" }, again.Skip(1).Select(r => r.Value[1].Trim()));
+            }
+        }
+
+        [Fact]
+        public void BluetoothReadingsThatArriveInOnePacketAreEachReported()
+        {
+            MelvaDor.GetBluetoothDigiatalForceDevices();
+            var listener = new TcpListener(IPAddress.Loopback, 47311);
+            listener.Start();
+            // A gauge that answers a command with two reading lines in one write.
+            Task gauge = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    NetworkStream stream = client.GetStream();
+                    stream.ReadByte();
+                    byte[] lines = Encoding.ASCII.GetBytes("= 1.5\r\n= 2.5\r\n");
+                    stream.Write(lines, 0, lines.Length);
+                    stream.ReadByte();
+                }
+            });
+            try
+            {
+                Assert.True(MelvaDor.Connect(CommunicationType.Bluetooth, "DFG-A"));
+                var received = SendAndWait("D", 2);
+                Assert.Equal(new[] { "1.5", "2.5" }, received.Select(r => r.Value[1].Trim()));
+            }
+            finally
+            {
+                MelvaDor.Disconnect();
+                gauge.Wait(5000);
+                listener.Stop();
             }
         }
     }

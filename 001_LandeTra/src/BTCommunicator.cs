@@ -103,13 +103,15 @@ namespace LandeTra
                 // connected client.
                 _btClient.GetStream().WriteTimeout = 500;
                 _btClient.GetStream().ReadTimeout = 200;
-                 _ReceiverThread = new Thread(ReadData);
+                 _ReceiverThread = new Thread(ReadData) { IsBackground = true };
                 // ReadData loops only while the status is Running, so it is set before Start.
                 this.BTCommunicationStutus = CommunicationStatus.Running;
                 _ReceiverThread.Start(this);
             }
             catch (Exception)
             {
+                if (_btClient != null)
+                    _btClient.Close();
                 bResult = false;
             }
 
@@ -174,8 +176,9 @@ namespace LandeTra
                     if (stream.DataAvailable)
                     {
                         // Read failures are swallowed and the loop polls again without sleeping,
-                        // so it spins while Running.
-                        if (stream.DataAvailable)
+                        // so it spins while Running. Lines that came in the same packet wait in
+                        // the reader's buffer, so they are read while it holds any.
+                        while (stream.DataAvailable || reader.Peek() >= 0)
                         {
                             String[] data = new String[2];
                             data[0] = string.Empty;

@@ -141,6 +141,9 @@ namespace LandeTra
             bool bRet = false;
             try
             {
+                // An earlier link is ended first, so its reader and handler do not stay beside
+                // the new ones.
+                Disconnect();
                 if (eType == CommunicationType.Bluetooth)
                 {
                     bRet = _btCommunicator.Connect(device);
@@ -188,8 +191,8 @@ namespace LandeTra
 
         static void BTCommunicator_ReceivedData(CommunicationType eType, string[] sData)
         {
-            // Unlike the serial path, this has no null guard.
-            JallatixDataReceived(eType, sData);
+            if (JallatixDataReceived != null)
+                JallatixDataReceived(eType, sData);
         }
 
         public static void Disconnect()
@@ -345,7 +348,8 @@ namespace LandeTra
                 this.WriteTimeout = 500;
                 this.PortName = sCOMPort;
                 Open();
-                _thead = new Thread(ReadData);
+                // A background thread, so a reader left running does not keep the process alive.
+                _thead = new Thread(ReadData) { IsBackground = true };
                 // Running is set before the thread starts so ReadData does not exit at once.
                 this.SPCommunicationStutus = CommunicationStatus.Running;
                 bRet = this.IsOpen;
@@ -427,18 +431,18 @@ namespace LandeTra
             List<JallatixDeviceDetails> deviceList = new List<JallatixDeviceDetails>();
             try
             {
-                System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher("root\\WMI", "SELECT * FROM WIN32_SerialPort");
+                System.Management.ManagementObjectSearcher searcher = new System.Management.ManagementObjectSearcher("root\\CIMV2", "SELECT * FROM WIN32_SerialPort");
                 foreach (System.Management.ManagementObject obj in searcher.Get())
                 {
                     // Only FTDI ports with "(COM" in their caption are listed. A missing property
                     // throws, and the code then falls back to probing ports.
-                    if ((obj["Caption"].ToString().Contains("(COM") && obj["Manufacturer"].ToString() == "FTDI"))
+                    if ((obj["Caption"].ToString().Contains("(COM") && Convert.ToString(obj["Manufacturer"]) == "FTDI"))
                     {
                         JallatixDeviceDetails param = new JallatixDeviceDetails();
                         param.sDeviceName = obj["Caption"].ToString();
-                        int iStartIndex = param.DeviceName.IndexOf("(");
-                        int iEndIndex = param.DeviceName.IndexOf(")");
-                        // The port name is taken from between the first parentheses: "USB Serial
+                        int iStartIndex = param.DeviceName.LastIndexOf("(");
+                        int iEndIndex = param.DeviceName.LastIndexOf(")");
+                        // The port name is taken from between the last parentheses: "USB Serial
                         // Port (COM5)" gives "COM5".
                         string sPortName = param.DeviceName.Substring(iStartIndex + 1, iEndIndex - iStartIndex - 1);
                         param.sPortName = sPortName;
@@ -474,15 +478,15 @@ namespace LandeTra
                 {
                     if (obj != null && obj["Caption"] != null && obj["Caption"].ToString().Contains("(COM"))
                     {
-                        var manufacturer = obj["Manufacturer"].ToString();
+                        var manufacturer = Convert.ToString(obj["Manufacturer"]);
                         // Broadcom and Microsoft entries are skipped, which drops Bluetooth
                         // virtual COM ports and built-in ports.
                         if (!manufacturer.Equals("Broadcom") && !manufacturer.Equals("Microsoft"))
                         {
                             JallatixDeviceDetails param = new JallatixDeviceDetails();
                             param.sDeviceName = obj["Caption"].ToString();
-                            int iStartIndex = param.DeviceName.IndexOf("(");
-                            int iEndIndex = param.DeviceName.IndexOf(")");
+                            int iStartIndex = param.DeviceName.LastIndexOf("(");
+                            int iEndIndex = param.DeviceName.LastIndexOf(")");
                             string sPortName = param.DeviceName.Substring(iStartIndex + 1, iEndIndex - iStartIndex - 1);
                             param.CommunicationType = CommunicationType.USB;
                             param.sPortName = sPortName;
