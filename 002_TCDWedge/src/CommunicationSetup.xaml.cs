@@ -82,7 +82,8 @@ namespace TCDWedge
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             TCDWedgeUtility.Instance.WedgeMainWindow.ShowStatusBar(false);
-            UpdatePortDetails(_deviceDetails);
+            // A search that failed lists nothing rather than the devices of an earlier search.
+            UpdatePortDetails(e.Error == null ? _deviceDetails : null);
             TCDWedgeUtility.Instance.ExcelSetupData.SearchCompleted = true;
             cbxComType.IsEnabled = true;
         }
@@ -204,9 +205,10 @@ namespace TCDWedge
                             cbxPort.Items.Add(item.DeviceName);
                         }
                     }
-                    // The stored port is taken from the first device found, which need not be the
-                    // first name listed after the Bluetooth filter.
-                    TCDWedgeUtility.Instance.ExcelSetupData.ConnectPort = _deviceDetails[0].DeviceName;
+                    // Only the listed devices are kept, so a position in the list picks the device
+                    // shown there; the stored port is the first name listed.
+                    TCDWedgeUtility.Instance.AvailableDevices = devices.Where(d => cbxPort.Items.Contains(d.DeviceName)).ToArray();
+                    TCDWedgeUtility.Instance.ExcelSetupData.ConnectPort = cbxPort.Items.Count > 0 ? cbxPort.Items[0].ToString() : string.Empty;
                     cbxPort.SelectedIndex = 0;
                 }
                 else
@@ -281,6 +283,8 @@ namespace TCDWedge
                cbxPort.Items.Clear();
                TCDWedgeUtility.Instance.WedgeMainWindow.ShowStatusBar(true);
                cbxPort.Items.Clear();
+               // As on a type change, the type box waits for the search to complete.
+               cbxComType.IsEnabled = false;
                _Worker.RunWorkerAsync();
            }
           

@@ -128,9 +128,9 @@ namespace TCDWedge
             catch (Exception ex)
             {
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Render,
-                     new UpdateTraceText(Trace), new object[] { ReceivedDataType.ErrorData, ex.Message });
+                     new UpdateTraceText(Trace), new object[] { ReceivedDataType.ErrorData, new string[] { string.Empty, ex.Message } });
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new UpdateTraceText(TraceExcel),
-                    new object[] { ReceivedDataType.ErrorData,ex.Message});
+                    new object[] { ReceivedDataType.ErrorData, new string[] { string.Empty, ex.Message } });
             }
         }
 
@@ -322,6 +322,8 @@ namespace TCDWedge
                             }
                             else
                             {
+                                // The menu's Tag holds its state, so its next click disconnects.
+                                tcdMenu.miConnect.Tag = "Disconnect";
                                 tcdMenu.miConnect.Header = (string)Application.Current.FindResource("ComWindow_Disconnect");
                                 ExpSettings.IsExpanded = false;
                             }

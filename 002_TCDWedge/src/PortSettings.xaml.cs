@@ -73,7 +73,7 @@ namespace TCDWedge
                 cbxDatasize.SelectedItem = MelvaDor.SerialPortDataBits.ToString();
                 cbxHandshake.SelectedItem = MelvaDor.SerialPortHandshake.ToString();
                 cbxParity.SelectedItem = MelvaDor.SerialPortParity.ToString();
-                cbxStopBits.SelectedItem = StopBits.One.ToString();
+                cbxStopBits.SelectedItem = MelvaDor.SerialPortStopBits.ToString();
                 gbxBT.IsEnabled = false;
             }
         }

@@ -203,16 +203,14 @@ namespace TCDWedge
                         TCDWedgeUtility.Instance.WedgeMainWindow.ExpSettings.IsExpanded = true;
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
 
-                    // Any exception from the connect path ends up here and writes this status line
-                    // to the trace. The menu Tag may already say Disconnect at this point.
-                    string strden = "Device is connected to " + TCDWedgeUtility.Instance.CurrentDevice.DeviceName;
-                    strden += TCDWedgeUtility.Instance.ExcelSetupData.FileName + " Opened." + Environment.NewLine;
-
-
-                    TCDWedgeUtility.Instance.WedgeMainWindow.TraceData(ReceivedDataType.NormalData, strden);
+                    // Any exception from the connect path is shown, and the link and the menu go
+                    // back to the Connect state, as after a failed connect.
+                    string msg = (string)Application.Current.FindResource("Error_Msg_Connectivity");
+                    MessageBox.Show(msg + Environment.NewLine + ex.Message);
+                    DisconnectDevice();
                 }
 
             }

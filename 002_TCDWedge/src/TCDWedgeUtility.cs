@@ -366,9 +366,9 @@ namespace TCDWedge
         /// <param name="iIndex">device path</param>
         public void SetCurrentDevice(int iIndex)
         {
-            // An index out of range, or a null device list, leaves CurrentDevice unchanged and the
-            // error is swallowed. On success the chosen array entry itself gets the current
-            // communication type.
+            // An index out of range, or a null device list, clears CurrentDevice, so the next
+            // connect fails rather than reach an earlier device. On success the chosen array entry
+            // itself gets the current communication type.
             try
             {
                 
@@ -377,7 +377,7 @@ namespace TCDWedge
             }
             catch (Exception)
             {
-                
+                this.CurrentDevice = null;
             }
         }
 

@@ -26,6 +26,10 @@ namespace TCDWedge
         private static bool bCanClose = false;
         private static bool bNewFile = true;
         /// <summary>
+        /// Set when the workbook is open in the user's own Excel, which then stays open.
+        /// </summary>
+        private static bool bUserExcel = false;
+        /// <summary>
         /// Set when a cell name cannot be parsed and UsedRange is used instead. Nothing in this
         /// class resets it.
         /// </summary>
@@ -171,6 +175,7 @@ namespace TCDWedge
             Boolean bRet = false;
             bCanClose = false;
             bNewFile = bNew;
+            bUserExcel = false;
             FileInfo fileExcel = new FileInfo(FileName);
 
             // A locked existing file is taken to be open in another Excel, so the code attaches to
@@ -181,6 +186,7 @@ namespace TCDWedge
             }
             else
             {
+                bUserExcel = true;
                 for (int i = 0; i < 5; i++)
                 {
                     try
@@ -191,7 +197,8 @@ namespace TCDWedge
                     }
                     catch
                     {
-                        ;
+                        // Excel may be busy for a moment, so the next try waits.
+                        System.Threading.Thread.Sleep(500);
                     }
                     if (xlApp != null)
                         break;
@@ -233,13 +240,14 @@ namespace TCDWedge
             if (workbook != null)
             {
                 // The workbook is always saved. Without CloseOnExit, Excel stays open and only the
-                // COM references are released.
+                // COM references are released; the user's own Excel keeps its other workbooks.
                 workbook.Save();
 
                 if (TCDWedgeUtility.Instance.ExcelSetupData.CloseOnExit == true)
                 {
                     workbook.Close(Missing.Value, Missing.Value, Missing.Value);
-                    xlWorkbooks.Close();
+                    if (!bUserExcel)
+                        xlWorkbooks.Close();
                 }
                 ReleaseObject(worksheet);
                 ReleaseObject(workbook);
@@ -248,11 +256,14 @@ namespace TCDWedge
 
             if (xlApp != null)
             {
-                if (TCDWedgeUtility.Instance.ExcelSetupData.CloseOnExit == true)
+                if (TCDWedgeUtility.Instance.ExcelSetupData.CloseOnExit == true && !bUserExcel)
                 {
                     xlApp.Application.Quit();
                     xlApp.Quit();
                 }
+                // The user's own Excel gets its prompts back, so it asks before dropping unsaved work.
+                if (bUserExcel)
+                    xlApp.DisplayAlerts = true;
                 ReleaseObject(xlApp);
             }
 

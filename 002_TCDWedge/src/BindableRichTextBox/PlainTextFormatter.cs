@@ -14,8 +14,8 @@ namespace TCDWedge.BindableRichTextBox
 
         public void SetText(FlowDocument document, string text)
         {
-            // The text goes in before any existing content. Nothing is removed first.
-            document.ContentStart.InsertTextInRun(text);
+            // The text replaces the whole content.
+            new TextRange(document.ContentStart, document.ContentEnd).Text = text;
         }
     }
 }

@@ -25,9 +25,8 @@ namespace TCDWedge.BindableRichTextBox
             {
               
                 textRange.Save(memoryStream, DataFormats.Xaml);
-                // The XAML is decoded with the system's default ANSI code page, so characters
-                // outside that code page may not round-trip.
-                return System.Text.Encoding.Default.GetString(memoryStream.ToArray());
+                // The XAML is saved as UTF-8 and decoded as such.
+                return System.Text.Encoding.UTF8.GetString(memoryStream.ToArray());
             }
         }
 
@@ -49,10 +48,9 @@ namespace TCDWedge.BindableRichTextBox
                 else
                 {
                     TextRange textRange = new TextRange(document.ContentStart, document.ContentEnd);
-                    // The text is encoded as ASCII before loading, so any non-ASCII character
-                    // becomes '?'. Any load failure, including one caused by that, is rethrown as
-                    // InvalidDataException, and the original exception is lost.
-                    using (MemoryStream memoryStream = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(text)))
+                    // The text is encoded as UTF-8, as GetText decodes it. Any load failure is
+                    // rethrown as InvalidDataException, and the original exception is lost.
+                    using (MemoryStream memoryStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text)))
                     {
                         textRange.Load(memoryStream, DataFormats.Xaml);
                     }
