@@ -42,8 +42,8 @@ namespace TCDWedge
 
 
             // The splash screen is modal, so the constructor does not return until it is closed.
-            SplashWindow About = new SplashWindow();
-            About.ShowDialog();
+            SplashWindow splash = new SplashWindow();
+            splash.ShowDialog();
 
         }
         #endregion

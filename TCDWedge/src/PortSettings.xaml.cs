@@ -39,22 +39,22 @@ namespace TCDWedge
 
             // The items are enum names, so Enum.Parse in UpdateDeviceSettings can turn each one
             // back into its value.
-            String[] stopbits = Enum.GetNames(typeof(StopBits));
-            for (int i = 0; i < stopbits.Length; i++)
+            String[] names = Enum.GetNames(typeof(StopBits));
+            for (int i = 0; i < names.Length; i++)
             {
-                cbxStopBits.Items.Add(stopbits[i]);
+                cbxStopBits.Items.Add(names[i]);
             }
 
-            stopbits = Enum.GetNames(typeof(Parity));
-            for (int i = 0; i < stopbits.Length; i++)
+            names = Enum.GetNames(typeof(Parity));
+            for (int i = 0; i < names.Length; i++)
             {
-                cbxParity.Items.Add(stopbits[i]);
+                cbxParity.Items.Add(names[i]);
             }
 
-            stopbits = Enum.GetNames(typeof(Handshake));
-            for (int i = 0; i < stopbits.Length; i++)
+            names = Enum.GetNames(typeof(Handshake));
+            for (int i = 0; i < names.Length; i++)
             {
-                cbxHandshake.Items.Add(stopbits[i]);
+                cbxHandshake.Items.Add(names[i]);
             }
         }
 

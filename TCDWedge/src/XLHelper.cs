@@ -77,7 +77,7 @@ namespace TCDWedge
 
             // Taking the highest of the three columns keeps a row that is filled in any of them
             // from being overwritten.
-            int Max1 = Enumerable.Max(new[] { iLastRowA, iLastRowB, iLastRowC });
+            int iLastRow = Enumerable.Max(new[] { iLastRowA, iLastRowB, iLastRowC });
 
             var cellLast = worksheet.Cells[iLastRowA, range.Column] as Range;
             string value = Convert.ToString(cellLast.Value2);
@@ -90,16 +90,16 @@ namespace TCDWedge
             // End(xlUp) gives row 1 both for an empty column and for one filled only in row 1. The
             // start cell's row-1 value tells them apart. With data in rows 1-4 and a start row of
             // 2, writing begins at row 5; with a start row of 10, it begins at 10.
-            if ((Max1 == 1) && (value == null))
+            if ((iLastRow == 1) && (value == null))
             {
-                iRowIndex = Max1;
+                iRowIndex = iLastRow;
             }
             else
             {
-                if (iStartRow > Max1)
+                if (iStartRow > iLastRow)
                     iRowIndex = iStartRow;
                 else
-                    iRowIndex = Max1 + 1;
+                    iRowIndex = iLastRow + 1;
             }
 
             iColumnIndex = range.Column;
