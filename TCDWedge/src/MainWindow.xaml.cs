@@ -419,7 +419,7 @@ namespace TCDWedge
             {
                 try
                 {
-                    string strLanguageCode = ((string)TCDWedge.Properties.Settings.Default.Language);
+                    string strLanguageCode = TCDWedge.Properties.Settings.Default.Language;
 
                     string helpPath = App.Directory + "\\Help\\" + strLanguageCode;
                     string[] files = Directory.GetFiles(helpPath);

@@ -245,7 +245,7 @@ namespace TCDWedge
         {
             try
             {
-                string strLanguageCode = ((string)TCDWedge.Properties.Settings.Default.Language);
+                string strLanguageCode = TCDWedge.Properties.Settings.Default.Language;
 
                 string helpPath = App.Directory + "\\Help\\" + strLanguageCode;
                 string[] files = Directory.GetFiles(helpPath);
@@ -253,7 +253,7 @@ namespace TCDWedge
 
                 // If the language's Help folder holds no files, files[0] throws, and the empty
                 // catch silences it. The F1 handler in MainWindow checks the length first instead.
-                Process p = System.Diagnostics.Process.Start(files[0]);
+                Process.Start(files[0]);
 
             }
             catch

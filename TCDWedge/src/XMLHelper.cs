@@ -134,8 +134,7 @@ namespace TCDWedge
                 XmlNodeList child = parent.ChildNodes;
                 foreach (XmlNode nodeChild in child)
                 {
-                    int num = nodeChild.ChildNodes.Count;
-                    if (num > 1)
+                    if (nodeChild.ChildNodes.Count > 1)
                     {
                         foreach (XmlNode childNode in nodeChild.ChildNodes)
                         {
