@@ -175,7 +175,7 @@ namespace TCDWedge
 
         public void TraceData(ReceivedDataType eType, string sText)
         {
-            // Add single empty value as server id
+            // An empty value stands in the timestamp slot
             TraceData(eType, new string[] { string.Empty, sText});
         }
 

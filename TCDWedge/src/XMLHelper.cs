@@ -6,7 +6,7 @@ using System.Xml;
 namespace TCDWedge
 {
     /// <summary>
-    /// next class  any about input/output xml-files
+    /// Writes the settings to an XML file and reads them back.
     /// </summary>
     public static class XMLHelper
     {
